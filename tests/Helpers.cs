@@ -67,10 +67,10 @@ namespace Tests
             return Process.Start(exe, "60");
         }
 
-        // Flags of the header of the dump of this process in the folder.
-        public static ulong DumpFlags(string folder, Process host)
+        // Flags of the header of the dump of this process in the output folder.
+        public static ulong DumpFlags(string output, Process host)
         {
-            string[] dumps = Directory.GetFiles(folder, AcrobatVersionInfo.exename + "_" + host.Id + "_*.dmp");
+            string[] dumps = Directory.GetFiles(output, AcrobatVersionInfo.exename + "_" + host.Id + "_*.dmp");
             Assert.Single(dumps);
             Assert.Matches(@"_\d{6}_\d{4}\.dmp$", dumps[0]);
             return BitConverter.ToUInt64(File.ReadAllBytes(dumps[0]), 24);
