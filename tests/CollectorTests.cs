@@ -19,17 +19,7 @@ namespace Tests
         [Fact]
         public void Mini_DumpsTheHostsProcess()
         {
-            using (var host = Helpers.StartHost())
-            {
-                try
-                {
-                    Assert.Equal(0x1025UL, Helpers.DumpFlags(Helpers.RunCollector("mini"), host));
-                }
-                finally
-                {
-                    host.Kill();
-                }
-            }
+            Helpers.WithHost(host => Assert.Equal(0x1025UL, Helpers.DumpFlags(Helpers.RunCollector("mini"), host)));
         }
 
         [Fact]

@@ -56,15 +56,25 @@ namespace Tests
             }
         }
 
-        // A running process under the host's exe name, made from a copy of /bin/sleep.
-        public static Process StartHost()
+        // Runs the test while a process under the host's exe name, a copy of /bin/sleep, is running.
+        public static void WithHost(Action<Process> test)
         {
             string exe = folder + Path.GetFileNameWithoutExtension(AcrobatVersionInfo.exename);
             if (!File.Exists(exe))
             {
                 File.Copy("/bin/sleep", exe);
             }
-            return Process.Start(exe, "60");
+            using (Process host = Process.Start(exe, "60"))
+            {
+                try
+                {
+                    test(host);
+                }
+                finally
+                {
+                    host.Kill();
+                }
+            }
         }
 
         // Flags of the header of the dump of this process in the output folder.

@@ -14,31 +14,24 @@ namespace Tests
         public void TakeDump_FlagsFollowTheMode(bool mini, bool full, ulong flags)
         {
             Directory.CreateDirectory(Utilityfunctions.tempOutputDirPath);
-            using (var host = Helpers.StartHost())
+            Helpers.WithHost(host =>
             {
-                try
-                {
-                    Utilityfunctions.procdumpmini = mini;
-                    Utilityfunctions.procdumpFull = full;
-                    int logged = Helpers.ReadLog().Length;
+                Utilityfunctions.procdumpmini = mini;
+                Utilityfunctions.procdumpFull = full;
+                int logged = Helpers.ReadLog().Length;
 
-                    ProcdumpNative.TakeDump();
+                ProcdumpNative.TakeDump();
 
-                    if (flags != 0)
-                    {
-                        Assert.Equal(flags, Helpers.DumpFlags(Utilityfunctions.tempOutputDirPath, host));
-                    }
-                    else
-                    {
-                        Assert.Empty(Directory.GetFiles(Utilityfunctions.tempOutputDirPath, "*_" + host.Id + "_*.dmp"));
-                        Assert.Contains("Check Debug mode value", Helpers.ReadLog().Substring(logged));
-                    }
-                }
-                finally
+                if (flags != 0)
                 {
-                    host.Kill();
+                    Assert.Equal(flags, Helpers.DumpFlags(Utilityfunctions.tempOutputDirPath, host));
                 }
-            }
+                else
+                {
+                    Assert.Empty(Directory.GetFiles(Utilityfunctions.tempOutputDirPath, "*_" + host.Id + "_*.dmp"));
+                    Assert.Contains("Check Debug mode value", Helpers.ReadLog().Substring(logged));
+                }
+            });
         }
     }
 }

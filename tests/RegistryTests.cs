@@ -95,17 +95,7 @@ namespace Tests
                 Registry.LocalMachine.DeleteSubKeyTree(appPath, false);
             }
 
-            using (var host = Helpers.StartHost())
-            {
-                try
-                {
-                    Assert.Contains(Utilityfunctions.getProcessByName(AcrobatVersionInfo.exename), p => p.Id == host.Id);
-                }
-                finally
-                {
-                    host.Kill();
-                }
-            }
+            Helpers.WithHost(host => Assert.Contains(Utilityfunctions.getProcessByName(AcrobatVersionInfo.exename), p => p.Id == host.Id));
         }
     }
 }
