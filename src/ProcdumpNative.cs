@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -32,7 +33,7 @@ namespace utils
             WithCodeSegs = 0x00002000,//safe
         }
 
-        [DllImport("DbgHelp.dll", EntryPoint = "MiniDumpWriteDump")]
+        [DllImport("DbgHelp.dll", EntryPoint = "MiniDumpWriteDump", SetLastError = true)]
         private static extern bool MiniDumpWriteDump(IntPtr hProcess, int processId, IntPtr hFile, MINIDUMP_TYPE dumpType, IntPtr exceptionParam, IntPtr userStreamParam, IntPtr callbackParam);
 
         #endregion
@@ -95,6 +96,10 @@ namespace utils
                     Console.WriteLine("Error capturing process dump: " + ex.Message);
 
                 }
+                finally
+                {
+                    curentproc.Dispose();
+                }
 
             }
 
@@ -114,12 +119,13 @@ namespace utils
            
             try
             {
+                bool dumped;
                 //Create and open the File for Writing
                 using (var dumpFile = new FileStream(dumpFilePath, FileMode.Create))
                 {
 
                     //Write the dump
-                    MiniDumpWriteDump(curentproc.Handle,
+                    dumped = MiniDumpWriteDump(curentproc.Handle,
                                                   curentproc.Id,
                                                   dumpFile.SafeFileHandle.DangerousGetHandle(),
                                                   maxDump,
@@ -128,8 +134,12 @@ namespace utils
                                                   IntPtr.Zero);
 
                 }
-                // The bool returned by MiniDumpWriteDump is ignored, so this message prints even
-                // when the native call reports failure.
+                // A failed call leaves an empty or partial file, which is removed.
+                if (!dumped)
+                {
+                    File.Delete(dumpFilePath);
+                    throw new Win32Exception(Marshal.GetLastWin32Error());
+                }
                 Console.WriteLine("Process dump captured successfully.");
             }
             catch (Exception ex)

@@ -51,18 +51,20 @@ namespace utils
             // so those types throw a NullReferenceException on the next line.
             var registryKey = GetRegistryKeytype(registryType);
 
-            // The key is opened read-only and is not disposed here; a missing value also yields
-            // null, the same as a missing key.
-            RegistryKey rk = registryKey.OpenSubKey(keyPath);
-            // If the RegistryKey exists.
+            // The key is opened read-only; a missing value also yields null, the same as a
+            // missing key.
+            using (RegistryKey rk = registryKey.OpenSubKey(keyPath))
+            {
+                // If the RegistryKey exists.
 
-            if (rk != null)
-            {
-                return rk.GetValue(keyName);
-            }
-            else
-            {
-                return null;
+                if (rk != null)
+                {
+                    return rk.GetValue(keyName);
+                }
+                else
+                {
+                    return null;
+                }
             }
         }
 
@@ -118,16 +120,19 @@ namespace utils
                
 
             }
-            // An existing value is never overwritten; the method returns false and
-            // UpdateRegistryKey has to be used instead.
-            if (rk.GetValue(keyName) == null)
+            using (rk)
             {
-                rk.SetValue(keyName, value, valueKind);
-                Logging.logInfo("Registry write success");
-                return true;
+                // An existing value is never overwritten; the method returns false and
+                // UpdateRegistryKey has to be used instead.
+                if (rk.GetValue(keyName) == null)
+                {
+                    rk.SetValue(keyName, value, valueKind);
+                    Logging.logInfo("Registry write success");
+                    return true;
+                }
+                Logging.logInfo("key already exist");
+                return false;
             }
-            Logging.logInfo("key already exist");
-            return false;
         }
 
         /// <summary>
@@ -166,11 +171,13 @@ namespace utils
                 {
                     return;
                 }
-                var rk = key.OpenSubKey(registryKey, true);
-                if (rk != null)
+                using (var rk = key.OpenSubKey(registryKey, true))
                 {
-                    // DeleteValue throws when the value is absent; the catch below only logs it.
-                    rk.DeleteValue(name);
+                    if (rk != null)
+                    {
+                        // DeleteValue throws when the value is absent; the catch below only logs it.
+                        rk.DeleteValue(name);
+                    }
                 }
             }
             catch (Exception ex)
@@ -202,18 +209,20 @@ namespace utils
                     return;
                 }
 
-                Process proc = new Process  
+                using (Process proc = new Process  
                 {
                     StartInfo = { FileName = "reg.exe", Arguments = $"export \"{dumpKey}\" \"{path}\" /y", UseShellExecute =false,RedirectStandardOutput =true,CreateNoWindow=true}
-                };
-                proc.Start();
-
-                // Waits at most 5 seconds; a slower export is only logged as false and is left
-                // running.
-                bool procstatus = proc.WaitForExit(5000);
-                if (!procstatus)
+                })
                 {
-                    Logging.logError("Exit Status for registry:" + exportfilename + ":" + procstatus.ToString());
+                    proc.Start();
+
+                    // Waits at most 5 seconds; a slower export is logged as false and stopped.
+                    bool procstatus = proc.WaitForExit(5000);
+                    if (!procstatus)
+                    {
+                        proc.Kill();
+                        Logging.logError("Exit Status for registry:" + exportfilename + ":" + procstatus.ToString());
+                    }
                 }
                 
             }

@@ -12,8 +12,9 @@
 int MiniDumpWriteDump(void *hProcess, int processId, intptr_t hFile, int dumpType,
                       void *exceptionParam, void *userStreamParam, void *callbackParam)
 {
+    /* A process that has exited, even one not yet reaped, has no image left to dump. */
     char proc[32];
-    snprintf(proc, sizeof proc, "/proc/%d", processId);
+    snprintf(proc, sizeof proc, "/proc/%d/exe", processId);
     if (access(proc, F_OK) != 0)
         return 0;
 
