@@ -44,7 +44,7 @@ namespace Tests
             Helpers.WithHost(host =>
             {
                 // A host whose parent never waits for it stays listed after it exits, and its dump fails.
-                var start = new ProcessStartInfo("bash", "-c '\"" + host.StartInfo.FileName + "\" 0 & echo $!; exec sleep 60'") { UseShellExecute = false, RedirectStandardOutput = true };
+                var start = new ProcessStartInfo("perl", "-e '$|=1; print fork || exec(@ARGV), $/; sleep 60' \"" + host.StartInfo.FileName + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true };
                 using (Process parent = Process.Start(start))
                 {
                     string exited = parent.StandardOutput.ReadLine();
