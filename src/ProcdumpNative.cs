@@ -43,13 +43,13 @@ namespace utils
         public static void TakeDump()
         {
 
-            MINIDUMP_TYPE fullDump;
+            MINIDUMP_TYPE dumpType;
             // The mini setting is checked first, so when both flags are true the smaller dump
             // wins; with neither set, nothing is dumped and an error is logged.
             if (Utilityfunctions.procdumpmini == true)
             {
                 {
-                    fullDump = MINIDUMP_TYPE.WithDataSegs |
+                    dumpType = MINIDUMP_TYPE.WithDataSegs |
                              MINIDUMP_TYPE.WithHandleData |
                         MINIDUMP_TYPE.WithUnloadedModules |
                         MINIDUMP_TYPE.WithThreadInfo;
@@ -57,7 +57,7 @@ namespace utils
             }
             else if (Utilityfunctions.procdumpFull == true)
             {
-                fullDump = MINIDUMP_TYPE.WithFullMemory |
+                dumpType = MINIDUMP_TYPE.WithFullMemory |
                              MINIDUMP_TYPE.WithHandleData |
                         MINIDUMP_TYPE.WithUnloadedModules |
                         MINIDUMP_TYPE.WithFullMemoryInfo |
@@ -86,7 +86,7 @@ namespace utils
                     // The directory path is joined by plain concatenation, so tempOutputDirPath
                     // has to end with a separator.
                     string outfilenamepath = Utilityfunctions.tempOutputDirPath + dumpFile;
-                    takeMiniDumpNative(fullDump, curentproc, outfilenamepath);
+                    takeMiniDumpNative(dumpType, curentproc, outfilenamepath);
                 }
 
                 catch (Exception ex)
@@ -114,7 +114,7 @@ namespace utils
         /// Exceptions are caught and logged here, so the catch in TakeDump only sees failures from
         /// building the file name.
         /// </summary>
-        private static void takeMiniDumpNative(MINIDUMP_TYPE maxDump, Process curentproc, String dumpFilePath)
+        private static void takeMiniDumpNative(MINIDUMP_TYPE dumpType, Process curentproc, String dumpFilePath)
         {
            
             try
@@ -128,7 +128,7 @@ namespace utils
                     dumped = MiniDumpWriteDump(curentproc.Handle,
                                                   curentproc.Id,
                                                   dumpFile.SafeFileHandle.DangerousGetHandle(),
-                                                  maxDump,
+                                                  dumpType,
                                                   IntPtr.Zero,
                                                   IntPtr.Zero,
                                                   IntPtr.Zero);
