@@ -9,7 +9,7 @@ namespace utils
         /// <summary>
         /// For example, a temp path of "C:\Temp\" gives "C:\Temp\AcroMon\AcroMonDebugOutput.log".
         /// </summary>
-        public static readonly string logFilePath = Path.GetTempPath() + "AcroMon" + Path.DirectorySeparatorChar.ToString() +"AcroMonDebugOutput.log";
+        public static readonly string logFilePath = Path.GetTempPath() + "AcroMon" + Path.DirectorySeparatorChar +"AcroMonDebugOutput.log";
         public static TraceSource mySource = new TraceSource("TraceSourceApp");
         
         public static void LoggerInitialize()
@@ -59,7 +59,7 @@ namespace utils
         public static void logError(string message)
         {
             // Any logged error sets the flag that the debug log file should be copied.
-            if(Utilityfunctions.CopyDebugLogFile==false)
+            if(!Utilityfunctions.CopyDebugLogFile)
             {
                 Utilityfunctions.CopyDebugLogFile = true;
             }

@@ -46,16 +46,14 @@ namespace utils
             MINIDUMP_TYPE dumpType;
             // The mini setting is checked first, so when both flags are true the smaller dump
             // wins; with neither set, nothing is dumped and an error is logged.
-            if (Utilityfunctions.procdumpmini == true)
+            if (Utilityfunctions.procdumpmini)
             {
-                {
-                    dumpType = MINIDUMP_TYPE.WithDataSegs |
+                dumpType = MINIDUMP_TYPE.WithDataSegs |
                              MINIDUMP_TYPE.WithHandleData |
                         MINIDUMP_TYPE.WithUnloadedModules |
                         MINIDUMP_TYPE.WithThreadInfo;
-                }
             }
-            else if (Utilityfunctions.procdumpFull == true)
+            else if (Utilityfunctions.procdumpFull)
             {
                 dumpType = MINIDUMP_TYPE.WithFullMemory |
                              MINIDUMP_TYPE.WithHandleData |
@@ -76,13 +74,12 @@ namespace utils
             {
                 try
                 {
-                    DateTime now = DateTime.Now;
                     // Minute precision means two dumps of the same pid within one minute get the
                     // same name, and FileMode.Create overwrites the earlier file.
-                    string fileDate = now.ToString("yyMMdd_HHmm");
+                    string fileDate = DateTime.Now.ToString("yyMMdd_HHmm");
                     // For example, exename "AcroRd32.exe", pid 4120 and 3 May 2024 14:07 give
                     // "AcroRd32.exe_4120_240503_1407.dmp".
-                    string dumpFile = AcrobatVersionInfo.exename + "_" + curentproc.Id.ToString() + "_" + fileDate + ".dmp";
+                    string dumpFile = AcrobatVersionInfo.exename + "_" + curentproc.Id + "_" + fileDate + ".dmp";
                     // The directory path is joined by plain concatenation, so tempOutputDirPath
                     // has to end with a separator.
                     string outfilenamepath = Utilityfunctions.tempOutputDirPath + dumpFile;
@@ -92,7 +89,7 @@ namespace utils
                 catch (Exception ex)
                 {
                     Logging.logError(ex.ToString());
-                    Console.WriteLine("Error on running dump for pid" + curentproc.Id.ToString());
+                    Console.WriteLine("Error on running dump for pid" + curentproc.Id);
                     Console.WriteLine("Error capturing process dump: " + ex.Message);
 
                 }
@@ -145,7 +142,7 @@ namespace utils
             catch (Exception ex)
             {
                 Logging.logError(ex.ToString());
-                Logging.logError("Error on running dump for pid" + curentproc.Id.ToString());
+                Logging.logError("Error on running dump for pid" + curentproc.Id);
             }
 
         }

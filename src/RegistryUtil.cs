@@ -221,7 +221,7 @@ namespace utils
                     if (!procstatus)
                     {
                         proc.Kill();
-                        Logging.logError("Exit Status for registry:" + exportfilename + ":" + procstatus.ToString());
+                        Logging.logError("Exit Status for registry:" + exportfilename + ":" + procstatus);
                     }
                 }
                 
@@ -230,7 +230,6 @@ namespace utils
             {
                 Logging.logError(ex.ToString());
             }
-            return;
          }
 
         #endregion

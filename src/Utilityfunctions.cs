@@ -22,7 +22,7 @@ namespace utils
         /// The output folder. Callers join file names to it by plain concatenation, so it ends with
         /// a separator; for example, a temp path of "C:\Temp\" gives "C:\Temp\AcroMonOutput\".
         /// </summary>
-        public static readonly string tempOutputDirPath = Path.GetTempPath() + "AcroMonOutput" + Path.DirectorySeparatorChar.ToString();
+        public static readonly string tempOutputDirPath = Path.GetTempPath() + "AcroMonOutput" + Path.DirectorySeparatorChar;
 
         #endregion
 
